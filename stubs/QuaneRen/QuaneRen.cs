@@ -1,0 +1,108 @@
+// Stand-in for the QuaneRen host program's device API: only what CasApM, the example and the tests use.
+using System;
+using QuaneRen.Globals.Units;
+
+namespace QuaneRen.Globals
+{
+	public static class Log
+	{
+		public static void Write(Exception exc, object sender)
+		{
+			Console.Error.WriteLine(sender + ": " + exc.Message);
+		}
+	}
+}
+
+namespace QuaneRen.Globals.Units
+{
+	public class Quantity
+	{
+		public enum QuantityTypes
+		{
+			Weight
+		}
+
+		public Quantity(decimal value, QuantityTypes type)
+		{
+			Value = value;
+			Type = type;
+		}
+
+		public decimal Value { get; private set; }
+
+		public QuantityTypes Type { get; private set; }
+	}
+}
+
+namespace QuaneRen.Devices
+{
+	public enum PortType
+	{
+		ComPort,
+		GenericUnix
+	}
+
+	public class Port
+	{
+		private string _name;
+
+		public Port(PortType type, int number)
+		{
+			Type = type;
+			_name = (Environment.OSVersion.Platform == PlatformID.Unix ? "/dev/ttyS" : "COM") + number;
+		}
+
+		public PortType Type { get; private set; }
+
+		public override string ToString()
+		{
+			return _name;
+		}
+	}
+
+	public class Parameter
+	{
+	}
+
+	public class DeviceException : Exception
+	{
+		public DeviceException(string message) : base(message)
+		{
+		}
+	}
+
+	public interface IDevice
+	{
+		void Open(Port port);
+		void Close();
+		Parameter[] GetParameters(PortType portType);
+		Parameter[] GetDefaultParameters(PortType portType);
+		bool IsPortSupported(PortType portType);
+		string DeviceName { get; }
+		string DeviceFriendlyName { get; }
+		Port DefaultPort { get; }
+		PortType[] PortTypes { get; }
+		Parameter[] Parameters { get; set; }
+		bool IsOpened { get; }
+	}
+}
+
+namespace QuaneRen.Devices.Scales
+{
+	public delegate void WeightInputedEventHandler(object sender, WeightInputedEventArgs e);
+
+	public interface IScaleInput
+	{
+		event WeightInputedEventHandler WeightInputed;
+	}
+
+	public class WeightInputedEventArgs : EventArgs
+	{
+		public WeightInputedEventArgs(Quantity weight)
+		{
+			Weight = weight;
+		}
+
+		public Quantity Weight { get; private set; }
+	}
+}
