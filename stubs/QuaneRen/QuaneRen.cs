@@ -46,10 +46,14 @@ namespace QuaneRen.Devices
 	{
 		private string _name;
 
-		public Port(PortType type, int number)
+		public Port(PortType type, int number) : this(type, (Environment.OSVersion.Platform == PlatformID.Unix ? "/dev/ttyS" : "COM") + number)
+		{
+		}
+
+		public Port(PortType type, string name)
 		{
 			Type = type;
-			_name = (Environment.OSVersion.Platform == PlatformID.Unix ? "/dev/ttyS" : "COM") + number;
+			_name = name;
 		}
 
 		public PortType Type { get; private set; }
