@@ -1,5 +1,4 @@
-/* Stand-in for a serial line's modem lines on a pseudo-terminal, preloaded into mono:
-   where TIOCMGET fails with ENOTTY, all lines are low. */
+/* Stand-in for a serial line's modem lines on a pseudo-terminal (preloaded): all low. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>

@@ -1,4 +1,4 @@
-// Stand-in for the QuaneRen host program's device API: only what CasApM, the example and the tests use.
+// Stand-in for the QuaneRen host program's device API.
 using System;
 using QuaneRen.Globals.Units;
 
