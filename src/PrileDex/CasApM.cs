@@ -154,7 +154,7 @@ namespace PrileDex
 						
 						 _serialPort.Write(req, 0, 2);
 						 Thread.Sleep(100);
-						 _serialPort.Read(answer, 0, _serialPort.BytesToRead);
+						 _serialPort.Read(answer, 0, Math.Min(_serialPort.BytesToRead, answer.Length));
 						 string scaleAnswer = new string(answer);
 
 						 if (scaleAnswer.Length < 14)

@@ -25,12 +25,9 @@ namespace QuaneRen.Globals.Units
 		public Quantity(decimal value, QuantityTypes type)
 		{
 			Value = value;
-			Type = type;
 		}
 
 		public decimal Value { get; private set; }
-
-		public QuantityTypes Type { get; private set; }
 	}
 }
 
