@@ -13,7 +13,7 @@ namespace PrileDex
 {
 	public class CasApM: IScaleInput, IDevice
 	{
-		private System.IO.Ports.SerialPort _serialPort;
+		private SerialPort _serialPort;
 		private bool _isOpen = false;
 		private Thread _scaleThread;
 	
