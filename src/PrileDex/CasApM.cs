@@ -29,7 +29,7 @@ namespace PrileDex
 				Close();
 			}
 			
-			_serialPort = new SerialPort(port.ToString(), 9600) { NewLine = '\n'.ToString(CultureInfo.InvariantCulture) };
+			_serialPort = new SerialPort(port.ToString(), 9600) { NewLine = "\n" };
 			_serialPort.Open();
 			
 			_scaleThread = new Thread(ThreadFunction) { IsBackground = true };
