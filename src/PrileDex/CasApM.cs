@@ -152,7 +152,7 @@ namespace PrileDex
 						byte[] req = { 0x05, 0x11 };
 						char[] answer = new char[100];
 						
-						 _serialPort.Write(req, 0, 2);
+						 _serialPort.Write(req, 0, req.Length);
 						 Thread.Sleep(100);
 						 _serialPort.Read(answer, 0, Math.Min(_serialPort.BytesToRead, answer.Length));
 						 string scaleAnswer = new string(answer);
