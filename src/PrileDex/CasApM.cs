@@ -133,11 +133,9 @@ namespace PrileDex
 		
 		protected void OnWeightInputed(Quantity weight)
 		{
-			WeightInputedEventArgs args = new WeightInputedEventArgs(weight);
-			
 			if (WeightInputed != null)
 	        {
-				WeightInputed(this, args);
+				WeightInputed(this, new WeightInputedEventArgs(weight));
 			}
 		}
 		
