@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using PrileDex;
 using QuaneRen.Devices;
@@ -48,7 +49,7 @@ namespace Tests
 		public void SteadyLoadIsReportedInGrams()
 		{
 			Assert.Equal(1234m, Weigh("S + 1.234"));
-			System.IO.File.WriteAllText(_port.ToString(), new string('\x11', 9));
+			File.WriteAllText(_port.ToString(), new string('\x11', 9));
 			Assert.Equal(750m, Weigh("S + 0,750"));
 		}
 
